@@ -99,7 +99,7 @@ namespace plugin_thema
             xmlLinhas.Append("<soapenv:Header/>");
             xmlLinhas.Append("<soapenv:Body>");
             xmlLinhas.Append("<ser:" + cliente.NomeMetodoEnvio + ">");
-            xmlLinhas.Append("<![CDATA[" + this.lrps.IdLoteRps.xmlLotes(this.lrps.ListaRps) + "]]>");
+            xmlLinhas.Append("<![CDATA[" + this.xmlEnvioLoteNotas() + "]]>");
             xmlLinhas.Append("</ser:" + cliente.NomeMetodoEnvio + ">");
             xmlLinhas.Append("</soapenv:Body>");
             xmlLinhas.Append("</soapenv:Envelope>");
