@@ -48,9 +48,9 @@ namespace plugin_thema
             _LoteRpsSerializer.Serialize(TX, this.lrps);
             TX.Flush();
             
-            // Same 62-character cut as the other request builders, here behind an
-            // EnviarLoteRpsEnvio start tag.
-            return "<EnviarLoteRpsEnvio xmlns=\"http://www.abrasf.org.br/ABRASF/arquivos/nfse.xsd\" xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\">" + (TX.ToString()).Substring(62);
+            // Only the XML declaration is cut; the serialized LoteRps goes inside a hand-written
+            // EnviarLoteRpsEnvio element.
+            return "<EnviarLoteRpsEnvio xmlns=\"http://www.abrasf.org.br/ABRASF/arquivos/nfse.xsd\" xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\">" + (TX.ToString()).Substring(TX.ToString().IndexOf("?>") + 2) + "</EnviarLoteRpsEnvio>";
 		}
 		
 		public void assinaLoteRps(string xml, string cnpj = "")
@@ -109,6 +109,8 @@ namespace plugin_thema
             xmlEnviar.LoadXml(xmlLinhas.ToString());
             if (cliente.Execute(ref xmlEnviar)) {
 						resposta = cliente.Resultado;
+						if (!apenaEnviar)
+							this.ProcessarXml(resposta);
             }
             
             return cliente.Servico.LastStatusCode;
@@ -123,7 +125,7 @@ namespace plugin_thema
 			_EnviarLoteRpsSerializer.Serialize(TX, this.RetornolrpsRetorno );
             TX.Flush();
 
-            xmlConvertido = (TX.ToString()).Substring(38);
+            xmlConvertido = (TX.ToString()).Substring(39);
             return xmlConvertido.ToCharArray();
 		}
 		
