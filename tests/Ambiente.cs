@@ -1,4 +1,5 @@
 using System;
+using System.Xml;
 using nfse_thema;
 using plugin_thema;
 
@@ -45,6 +46,18 @@ namespace tests
 		static public object Item(EnviarLoteRpsResposta resposta, ItemsChoiceType3 nome)
 		{
 			return resposta.Items[Array.IndexOf(resposta.ItemsElementName, nome)];
+		}
+		
+		/// <summary>
+		/// The stand-in's reply to consultarLoteRps, as a host writes the request.
+		/// </summary>
+		static public XmlDocument ConsultarLote(string protocolo)
+		{
+			var consulta = new proxy_thema_con.NFSEconsulta { Url = Endereco(typeof(proxy_thema_con.NFSEconsulta), "consulta") };
+			var xml = new XmlDocument();
+			xml.LoadXml(consulta.consultarLoteRps("<ConsultarLoteRpsEnvio xmlns=\"" + Ns + "\"><Prestador><Cnpj>" + Cnpj
+				+ "</Cnpj><InscricaoMunicipal>12345</InscricaoMunicipal></Prestador><Protocolo>" + protocolo + "</Protocolo></ConsultarLoteRpsEnvio>"));
+			return xml;
 		}
 		
 		static public string Endereco(Type proxy, string servico)

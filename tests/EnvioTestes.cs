@@ -2,7 +2,6 @@ using System.Net;
 using System.Xml;
 using nfse_thema;
 using plugin_thema;
-using proxy_thema_con;
 using proxy_thema_rec;
 using Xunit;
 
@@ -25,9 +24,7 @@ namespace tests
 			Assert.Equal(protocolo, xml.GetElementsByTagName("Protocolo")[0].InnerText);
 			
 			// Both RPS reached the stand-in: the lot holds an NFS-e for each.
-			var consulta = new NFSEconsulta { Url = Ambiente.Endereco(typeof(NFSEconsulta), "consulta") };
-			xml.LoadXml(consulta.consultarLoteRps("<ConsultarLoteRpsEnvio xmlns=\"" + Ambiente.Ns + "\"><Protocolo>" + protocolo + "</Protocolo></ConsultarLoteRpsEnvio>"));
-			Assert.Equal(2, xml.GetElementsByTagName("CompNfse").Count);
+			Assert.Equal(2, Ambiente.ConsultarLote(protocolo).GetElementsByTagName("CompNfse").Count);
 			
 			var recusado = Ambiente.NovoLote("32", 0);
 			Assert.Equal(HttpStatusCode.OK, recusado.enviarDocumentoNfse(Ambiente.Cnpj, false));

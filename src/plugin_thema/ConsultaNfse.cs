@@ -37,6 +37,7 @@ namespace plugin_thema
 		private proxy_thema_con.NFSEconsulta _proxy;
 		
 		private nfse_thema.ConsultarNfseEnvio _obterNFSeEnvio;
+		public nfse_thema.ConsultarNfseEnvio obterNFSeEnvio{ get { return this._obterNFSeEnvio; } set { this._obterNFSeEnvio = value;} }
 		private nfse_thema.CompNfse _obterNfseReposta;
 		
 		private nfse_thema.ConsultarNfseRpsEnvio _obterNFSeRpsEnvio;
@@ -52,9 +53,9 @@ namespace plugin_thema
 		private nfse_thema.ConsultarSituacaoLoteRpsResposta _xmlProtEnvLote;
 		
 		/// <summary>
-		/// Serializes only _obterNFSeEnvio and puts everything after its first 62 characters behind
-		/// a hand-written consultarNfseEnvio start tag. Reparsing makes a malformed result throw
-		/// here, not at the service.
+		/// Serializes only _obterNFSeEnvio and puts what follows the declaration and the serializer's
+		/// own root start tag behind a hand-written consultarNfseEnvio start tag. Reparsing makes a
+		/// malformed result throw here, not at the service.
 		/// </summary>
 		private System.Xml.XmlDocument xmlConsultaNfse()
 		{
@@ -63,7 +64,7 @@ namespace plugin_thema
             serializer.Serialize(TX, this._obterNFSeEnvio);
             TX.Flush();
             
-            var xmlTX = "<consultarNfseEnvio xmlns=\"http://www.abrasf.org.br/ABRASF/arquivos/nfse.xsd\" xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\">" + (TX.ToString()).Substring(62);
+            var xmlTX = "<consultarNfseEnvio xmlns=\"http://www.abrasf.org.br/ABRASF/arquivos/nfse.xsd\" xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\">" + (TX.ToString()).Substring(TX.ToString().IndexOf('>', TX.ToString().IndexOf("?>") + 2) + 1);
             
          	var doc = new System.Xml.XmlDocument();
 			doc.LoadXml(xmlTX);
