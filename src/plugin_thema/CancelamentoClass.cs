@@ -187,11 +187,9 @@ namespace plugin_thema
             serializer.Serialize(TX, this.TCCancelarNfseEnvio);
             TX.Flush();
             
-            // Everything after the first 62 characters of the serializer output follows a
-            // hand-written cancelarNfseEnvio start tag. The cut depends on the serializer's exact
-            // output for this type, so changing the root, namespaces or writer changes what is
-            // lost.
-            return "<cancelarNfseEnvio xmlns=\"http://www.abrasf.org.br/ABRASF/arquivos/nfse.xsd\" xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\">" + (TX.ToString()).Substring(62);
+            // What follows the declaration and the serializer's own root start tag goes behind a
+            // hand-written cancelarNfseEnvio start tag, and the serializer's end tag closes it.
+            return "<cancelarNfseEnvio xmlns=\"http://www.abrasf.org.br/ABRASF/arquivos/nfse.xsd\" xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\">" + (TX.ToString()).Substring(TX.ToString().IndexOf('>', TX.ToString().IndexOf("?>") + 2) + 1);
 		}
 		
 		/// <summary>
@@ -207,7 +205,7 @@ namespace plugin_thema
 			if (this._certificado == null)
 				this._certificado = Seguranca.obterCertificado(cnpj);
 			
-			var doc = nfseTextoParaXmlDoc(this.xmlEnvio());
+			var doc = nfseTextoParaXmlDoc(nfseTextoParaXmlDoc(this.xmlEnvio()).GetElementsByTagName("InfPedidoCancelamento")[0].OuterXml);
 			Seguranca.xmlConfiguraChaveSeguranca(doc, this._certificado);
 		}
 		
@@ -234,7 +232,7 @@ namespace plugin_thema
 			cliente.ApenasEnviar = apenaEnviar;
 			string resultado = null;
 			var xmlCancelar = new System.Xml.XmlDocument();
-			xmlCancelar.LoadXml("");
+			xmlCancelar.LoadXml(this.xmlEnvio());
 			if (cliente.Execute(ref xmlCancelar)) {
 				var statusCancelamento = cliente.StatusServico;
 				if (!apenaEnviar) {
@@ -274,8 +272,8 @@ namespace plugin_thema
 			serializer.Serialize(TX, this.TCCancelarNfseRetorno);
             TX.Flush();
 
-            // The first 38 characters of the serialized reply are dropped before it is returned.
-            xmlConvertido = (TX.ToString()).Substring(38);
+            // The XML declaration (39 characters) is dropped before the reply is returned.
+            xmlConvertido = (TX.ToString()).Substring(39);
             return xmlConvertido.ToCharArray();
 		}
 		
