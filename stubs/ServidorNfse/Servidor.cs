@@ -150,7 +150,7 @@ namespace ServidorNfse
 			
 			nota.Cancelada = true;
 			var pedidoRecebido = identificacao.Ancestors().First(e => e.Name.LocalName == "Pedido");
-			return new XElement(raiz, new XElement(ns + "Cancelamento", new XElement(ns + "Confirmacao", new XAttribute("Id", "C" + nota.Numero), pedidoRecebido,
+			return new XElement(raiz, new XElement(ns + "Cancelamento", new XElement(ns + "Confirmacao", new XAttribute("Id", "Confirmacao" + nota.Numero), pedidoRecebido,
 				new XElement(ns + "InfConfirmacaoCancelamento", new XElement(ns + "Sucesso", "true"), new XElement(ns + "DataHora", DateTime.Now.ToString("s"))))));
 		}
 		
