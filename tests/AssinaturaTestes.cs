@@ -7,13 +7,11 @@ namespace tests
 {
 	public class AssinaturaTestes
 	{
-		const string Ns = "http://www.abrasf.org.br/ABRASF/arquivos/nfse.xsd";
-		
 		[Fact]
 		public void AssinaLoteComCertificadoDoCnpj()
 		{
 			var doc = new XmlDocument();
-			doc.LoadXml("<LoteRps Id=\"L1\" xmlns=\"" + Ns + "\"><NumeroLote>1</NumeroLote></LoteRps>");
+			doc.LoadXml("<LoteRps Id=\"L1\" xmlns=\"" + Ambiente.Ns + "\"><NumeroLote>1</NumeroLote></LoteRps>");
 			new EnvioRps().assinaLoteRps(doc, Ambiente.Cnpj);
 			
 			var assinatura = (XmlElement)doc.DocumentElement.LastChild;
@@ -21,7 +19,7 @@ namespace tests
 			Assert.Equal("#def:L1", assinatura.GetElementsByTagName("Reference", assinatura.NamespaceURI)[0].Attributes["URI"].Value);
 			Assert.True(Confere(doc));
 			
-			var lista = CancelamentoNfse.pegarListaEnvio(doc.OuterXml.ToCharArray(), "LoteRps", Ns);
+			var lista = CancelamentoNfse.pegarListaEnvio(doc.OuterXml.ToCharArray(), "LoteRps", Ambiente.Ns);
 			Assert.Equal("L1", ((XmlElement)lista[0]).GetAttribute("Id"));
 			
 			doc.DocumentElement.FirstChild.InnerText = "2";
