@@ -11,7 +11,6 @@ namespace exemplo
 	class Program
 	{
 		const string Cnpj = "11222333000181";
-		const string Ns = "http://www.abrasf.org.br/ABRASF/arquivos/nfse.xsd";
 		
 		static void Main()
 		{
@@ -27,13 +26,14 @@ namespace exemplo
 			var protocolo = (string)resposta.Items[Array.IndexOf(resposta.ItemsElementName, ItemsChoiceType3.Protocolo)];
 			Console.WriteLine("Envio do lote: " + status + ", NumeroLote " + resposta.Items[Array.IndexOf(resposta.ItemsElementName, ItemsChoiceType3.NumeroLote)] + ", Protocolo " + protocolo);
 			
-			// The lot's NFS-e numbers, then the first of them by ConsultaNfse's query.
+			// The lot's NFS-e numbers, then the first of them, by ConsultaNfse's queries.
 			var proxy = new NFSEconsulta();
 			proxy.Url = nfsecomum.NFSe.UrlService.getEnderecoWebService(4311403, false, typeof(NFSEconsulta), "consulta");
-			var lote = new XmlDocument();
-			lote.LoadXml(proxy.consultarLoteRps("<ConsultarLoteRpsEnvio xmlns=\"" + Ns + "\"><Prestador><Cnpj>" + Cnpj + "</Cnpj><InscricaoMunicipal>12345</InscricaoMunicipal></Prestador><Protocolo>" + protocolo + "</Protocolo></ConsultarLoteRpsEnvio>"));
-			var numero = lote.GetElementsByTagName("Numero")[0].InnerText;
 			var consulta = new ConsultaNfse();
+			consulta.protEnvLoteEnvio = new ConsultarLoteRpsEnvio { Prestador = prestador, Protocolo = protocolo };
+			var lote = new XmlDocument();
+			lote.LoadXml(proxy.consultarLoteRps(consulta.xmlEnvioLoteNotas()));
+			var numero = lote.GetElementsByTagName("Numero")[0].InnerText;
 			consulta.obterNFSeEnvio = new ConsultarNfseEnvio { Prestador = prestador, NumeroNfse = numero };
 			Console.WriteLine("Consulta da NFS-e " + numero + ": " + proxy.consultarNfse(consulta.xmlEnvioPorNumNfse()));
 			

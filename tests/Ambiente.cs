@@ -49,15 +49,29 @@ namespace tests
 		}
 		
 		/// <summary>
-		/// The stand-in's reply to consultarLoteRps, as a host writes the request.
+		/// The stand-in's reply to consultarLoteRps, with the request ConsultaNfse builds.
 		/// </summary>
 		static public XmlDocument ConsultarLote(string protocolo)
 		{
-			var consulta = new proxy_thema_con.NFSEconsulta { Url = Endereco(typeof(proxy_thema_con.NFSEconsulta), "consulta") };
+			var proxy = new proxy_thema_con.NFSEconsulta { Url = Endereco(typeof(proxy_thema_con.NFSEconsulta), "consulta") };
+			var consulta = new ConsultaNfse();
+			consulta.protEnvLoteEnvio = new ConsultarLoteRpsEnvio { Prestador = new IdentificacaoPrestador { Cnpj = Cnpj, InscricaoMunicipal = "12345" }, Protocolo = protocolo };
 			var xml = new XmlDocument();
-			xml.LoadXml(consulta.consultarLoteRps("<ConsultarLoteRpsEnvio xmlns=\"" + Ns + "\"><Prestador><Cnpj>" + Cnpj
-				+ "</Cnpj><InscricaoMunicipal>12345</InscricaoMunicipal></Prestador><Protocolo>" + protocolo + "</Protocolo></ConsultarLoteRpsEnvio>"));
+			xml.LoadXml(proxy.consultarLoteRps(consulta.xmlEnvioLoteNotas()));
 			return xml;
+		}
+		
+		/// <summary>
+		/// Checks the first signature in the text as the municipality does, with the framework's
+		/// SignedXml.
+		/// </summary>
+		static public bool AssinaturaConfere(string xml)
+		{
+			var doc = new XmlDocument();
+			doc.LoadXml(xml);
+			var assinado = new System.Security.Cryptography.Xml.SignedXml(doc);
+			assinado.LoadXml((XmlElement)doc.GetElementsByTagName("Signature", "http://www.w3.org/2000/09/xmldsig#")[0]);
+			return assinado.CheckSignature();
 		}
 		
 		static public string Endereco(Type proxy, string servico)

@@ -26,6 +26,7 @@ namespace tests
 			pedido.LoadXml(cancelamento.xmlEnvio());
 			Assert.Equal("Pedido", pedido.DocumentElement.FirstChild.Name);
 			cancelamento.assinaXmlEnvio();
+			Assert.True(Ambiente.AssinaturaConfere(cancelamento.xmlEnvio()));
 			Assert.Equal(HttpStatusCode.OK, cancelamento.enviarDocumentoNfse("", false));
 			Assert.True(cancelamento.TCCancelarNfseRetorno.Cancelamento.Confirmacao.InfConfirmacaoCancelamento.Sucesso);
 			Assert.Equal(numero, cancelamento.TCCancelarNfseRetorno.Cancelamento.Confirmacao.Pedido.InfPedidoCancelamento.IdentificacaoNfse.Numero);

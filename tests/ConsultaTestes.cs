@@ -25,10 +25,13 @@ namespace tests
 			Assert.Equal(numero, resposta.GetElementsByTagName("Numero")[0].InnerText);
 			Assert.Equal(proxy.consultarNfse(consulta.xmlEnvioPorNumNfse()), proxy.EndconsultarNfse(proxy.BeginconsultarNfse(consulta.xmlEnvioPorNumNfse(), null, null)));
 			
-			var situacao = Ler(proxy.consultarSituacaoLoteRps("<ConsultarSituacaoLoteRpsEnvio xmlns=\"" + Ambiente.Ns + "\"><Protocolo>" + protocolo + "</Protocolo></ConsultarSituacaoLoteRpsEnvio>"));
+			// The RPS and lot situation queries go out from their own request objects.
+			consulta.xmlEnviosituacaoLote = new ConsultarSituacaoLoteRpsEnvio { Prestador = consulta.obterNFSeEnvio.Prestador, Protocolo = protocolo };
+			var situacao = Ler(proxy.consultarSituacaoLoteRps(consulta.xmlEnvioSitNota()));
 			Assert.Equal("41", situacao.GetElementsByTagName("NumeroLote")[0].InnerText);
 			Assert.Equal("4", situacao.GetElementsByTagName("Situacao")[0].InnerText);
-			var porRps = Ler(proxy.consultarNfsePorRps("<ConsultarNfseRpsEnvio xmlns=\"" + Ambiente.Ns + "\"><IdentificacaoRps><Numero>410</Numero><Serie>A</Serie><Tipo>1</Tipo></IdentificacaoRps></ConsultarNfseRpsEnvio>"));
+			consulta.obterNFSeRpsEnvio = new ConsultarNfseRpsEnvio { IdentificacaoRps = new IdentificacaoRps { Numero = "410", Serie = "A", Tipo = 1 }, Prestador = consulta.obterNFSeEnvio.Prestador };
+			var porRps = Ler(proxy.consultarNfsePorRps(consulta.xmlEnvioPorNumRps()));
 			Assert.Equal(numero, porRps.GetElementsByTagName("Numero")[0].InnerText);
 			
 			consulta.obterNFSeEnvio.NumeroNfse = "999999";

@@ -19,6 +19,9 @@ namespace nfse_thema
 	public class PedidoCancelamento
 	{
 		public InfPedidoCancelamento InfPedidoCancelamento;
+		// The signature of InfPedidoCancelamento, kept by assinaXmlEnvio.
+		[XmlAnyElement("Signature", Namespace = "http://www.w3.org/2000/09/xmldsig#")]
+		public System.Xml.XmlElement Signature;
 	}
 	
 	[XmlType(Namespace = Abrasf.Ns)]
@@ -227,12 +230,33 @@ namespace nfse_thema
 		}
 	}
 	
+	[XmlType(Namespace = Abrasf.Ns)]
+	[XmlRoot("ConsultarNfseRpsEnvio", Namespace = Abrasf.Ns)]
+	public class ConsultarNfseRpsEnvio
+	{
+		public IdentificacaoRps IdentificacaoRps;
+		public IdentificacaoPrestador Prestador;
+	}
+	
+	[XmlType(Namespace = Abrasf.Ns)]
+	[XmlRoot("ConsultarLoteRpsEnvio", Namespace = Abrasf.Ns)]
+	public class ConsultarLoteRpsEnvio
+	{
+		public IdentificacaoPrestador Prestador;
+		public string Protocolo;
+	}
+	
+	[XmlType(Namespace = Abrasf.Ns)]
+	[XmlRoot("ConsultarSituacaoLoteRpsEnvio", Namespace = Abrasf.Ns)]
+	public class ConsultarSituacaoLoteRpsEnvio
+	{
+		public IdentificacaoPrestador Prestador;
+		public string Protocolo;
+	}
+	
 	// Created or declared by ConsultaNfse; the plug-in reads no field of them.
 	[XmlType(Namespace = Abrasf.Ns)] public class CompNfse { }
-	[XmlType(Namespace = Abrasf.Ns)] public class ConsultarNfseRpsEnvio { }
-	[XmlType(Namespace = Abrasf.Ns)] public class ConsultarLoteRpsEnvio { }
 	[XmlType(Namespace = Abrasf.Ns)] public class ConsultarLoteRpsRespostaLoteRps { }
-	[XmlType(Namespace = Abrasf.Ns)] public class ConsultarSituacaoLoteRpsEnvio { }
 	[XmlType(Namespace = Abrasf.Ns)] public class ConsultarSituacaoLoteRpsResposta { }
 	[XmlType(Namespace = Abrasf.Ns)] public class SituacaoLoteRps { }
 }

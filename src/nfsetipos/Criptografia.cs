@@ -2,19 +2,10 @@ using System.Xml;
 
 namespace nfsetipos.Criptografia
 {
-	/// <summary>
-	/// The framework's SignedXml. A reference "#prefix:Id" names the element whose Id is the part
-	/// after the prefix, so "#def:L1" finds Id="L1".
-	/// </summary>
 	public class SignedXml : System.Security.Cryptography.Xml.SignedXml
 	{
 		public SignedXml(XmlDocument documento) : base(documento)
 		{
-		}
-		
-		public override XmlElement GetIdElement(XmlDocument documento, string idValue)
-		{
-			return base.GetIdElement(documento, idValue.Substring(idValue.IndexOf(':') + 1));
 		}
 	}
 	

@@ -34,8 +34,8 @@ namespace plugin_thema
             System.Xml.XmlDocument xmldoc,
             System.Security.Cryptography.X509Certificates.X509Certificate2 certificado)
         {
-            // The prefix is added to the document's own NameTable and handed through the stack, so
-            // the same "def" string is used in the namespace manager and in the reference.
+            // The prefix is added to the document's own NameTable and handed through the stack to
+            // the namespace manager.
             var pilha = new System.Collections.Generic.Stack<string>();
             pilha.Push(xmldoc.NameTable.Add("def"));
             
@@ -43,9 +43,9 @@ namespace plugin_thema
             nsmgr.AddNamespace(pilha.Peek(), "http://www.abrasf.org.br/ABRASF/arquivos/nfse.xsd");
             nsmgr.AddNamespace("ds", "http://www.w3.org/2000/09/xmldsig#");
             
-            // The reference is the prefix joined to the Id value: Id="L1" gives "def:L1", so the
-            // URI becomes "#def:L1".
-            var idTag = pilha.Pop() + ":" + (xmldoc.DocumentElement.Attributes.GetNamedItem("Id") as System.Xml.XmlAttribute).Value;
+            // The reference is the Id value itself: Id="L1" gives the URI "#L1", which names that
+            // element for any verifier.
+            var idTag = (xmldoc.DocumentElement.Attributes.GetNamedItem("Id") as System.Xml.XmlAttribute).Value;
             var signedXml = new nfsetipos.Criptografia.SignedXml(xmldoc);
             // The certificate must come with its private key, or there is nothing to sign with.
             signedXml.SigningKey = certificado.PrivateKey;
@@ -194,7 +194,8 @@ namespace plugin_thema
 		
 		/// <summary>
 		/// An empty cnpj falls back to the one in the request. The certificate is loaded once and
-		/// reused until limpaDados clears it.
+		/// reused until limpaDados clears it. The signature goes into the request's Pedido, so
+		/// xmlEnvio and enviarDocumentoNfse carry it.
 		/// </summary>
 		public void assinaXmlEnvio(string cnpj = "")
 		{
@@ -206,7 +207,10 @@ namespace plugin_thema
 				this._certificado = Seguranca.obterCertificado(cnpj);
 			
 			var doc = nfseTextoParaXmlDoc(nfseTextoParaXmlDoc(this.xmlEnvio()).GetElementsByTagName("InfPedidoCancelamento")[0].OuterXml);
+			// The copy declares xsi as the request's root does: C14N signs every namespace in scope.
+			doc.DocumentElement.SetAttribute("xmlns:xsi", "http://www.w3.org/2001/XMLSchema-instance");
 			Seguranca.xmlConfiguraChaveSeguranca(doc, this._certificado);
+			this.TCCancelarNfseEnvio.Pedido.Signature = (System.Xml.XmlElement)doc.DocumentElement.LastChild;
 		}
 		
 		/// <summary>

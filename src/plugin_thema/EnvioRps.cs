@@ -21,6 +21,7 @@ namespace plugin_thema
 			rpsRetorno = new nfse_thema.EnviarLoteRpsResposta();
 			_certificado = null;
 			_moduloUrl = "";
+			_temErroMunicipio = false;
 			
 			chave_nfse = "";
 		}
@@ -53,7 +54,10 @@ namespace plugin_thema
             return "<EnviarLoteRpsEnvio xmlns=\"http://www.abrasf.org.br/ABRASF/arquivos/nfse.xsd\" xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\">" + (TX.ToString()).Substring(TX.ToString().IndexOf("?>") + 2) + "</EnviarLoteRpsEnvio>";
 		}
 		
-		public void assinaLoteRps(string xml, string cnpj = "")
+		/// <summary>
+		/// Returns the XML with the signature appended to its document element.
+		/// </summary>
+		public string assinaLoteRps(string xml, string cnpj = "")
 		{
 			// When the XML is set manually, the configured identification replaces any cnpj passed
 			// in.
@@ -63,6 +67,7 @@ namespace plugin_thema
 			
 			var doc = CancelamentoNfse.nfseTextoParaXmlDoc(xml);
 			Seguranca.xmlConfiguraChaveSeguranca(doc, this._certificado);
+			return doc.OuterXml;
 		}
 		
 		/// <summary>
@@ -181,7 +186,7 @@ namespace plugin_thema
 		    	try {
 		    		char[] conteudo = Seguranca.conteudoXmlRetorno(xml);
 					var xmlConteudo = new System.String(conteudo);
-		    		// Set before scraping and not reset by limpaDados.
+		    		// Set before scraping; limpaDados resets it.
 		    		_temErroMunicipio = true;
 		    		
 		    		#region LISTA DE MENSAGENS RETORNO
