@@ -46,22 +46,22 @@ namespace plugin_thema
             // The reference is the Id value itself: Id="L1" gives the URI "#L1", which names that
             // element for any verifier.
             var idTag = (xmldoc.DocumentElement.Attributes.GetNamedItem("Id") as System.Xml.XmlAttribute).Value;
-            var signedXml = new nfsetipos.Criptografia.SignedXml(xmldoc);
+            var signedXml = new System.Security.Cryptography.Xml.SignedXml(xmldoc);
             // The certificate must come with its private key, or there is nothing to sign with.
             signedXml.SigningKey = certificado.PrivateKey;
-            signedXml.SignedInfo.CanonicalizationMethod = nfsetipos.Criptografia.SignedXml.XmlDsigCanonicalizationUrl;
+            signedXml.SignedInfo.CanonicalizationMethod = System.Security.Cryptography.Xml.SignedXml.XmlDsigCanonicalizationUrl;
             
-            var reference = new nfsetipos.Criptografia.Reference("#" + idTag);
+            var reference = new System.Security.Cryptography.Xml.Reference("#" + idTag);
             // The enveloped transform leaves the Signature element out of the digest, so appending
             // it afterwards does not change what was signed.
-            reference.AddTransform(new nfsetipos.Criptografia.XmlDsigEnvelopedSignatureTransform());
-            reference.AddTransform(new nfsetipos.Criptografia.XmlDsigC14NTransform(false));
+            reference.AddTransform(new System.Security.Cryptography.Xml.XmlDsigEnvelopedSignatureTransform());
+            reference.AddTransform(new System.Security.Cryptography.Xml.XmlDsigC14NTransform(false));
             // The digest uses SHA-1.
-            reference.DigestMethod = nfsetipos.Criptografia.SignedXml.XmlDsigSHA1Url;
+            reference.DigestMethod = System.Security.Cryptography.Xml.SignedXml.XmlDsigSHA1Url;
             signedXml.AddReference(reference);
             
-            var keyInfo = new nfsetipos.Criptografia.KeyInfo();
-            keyInfo.AddClause(new nfsetipos.Criptografia.KeyInfoX509Data(certificado));
+            var keyInfo = new System.Security.Cryptography.Xml.KeyInfo();
+            keyInfo.AddClause(new System.Security.Cryptography.Xml.KeyInfoX509Data(certificado));
             signedXml.KeyInfo = keyInfo;
             signedXml.ComputeSignature();
             
