@@ -28,24 +28,20 @@ namespace plugin_thema
         /// <summary>
         /// Appends an enveloped XML-DSig signature as the last child of the document element, so
         /// xmldoc is changed in place. The document element must carry an "Id" attribute; without
-        /// it the cast gives null and reading Value throws.
+        /// it GetNamedItem gives null and reading Value throws.
         /// </summary>
         static public void xmlConfiguraChaveSeguranca(
             System.Xml.XmlDocument xmldoc,
             System.Security.Cryptography.X509Certificates.X509Certificate2 certificado)
         {
-            // The prefix is added to the document's own NameTable and handed through the stack to
-            // the namespace manager.
-            var pilha = new System.Collections.Generic.Stack<string>();
-            pilha.Push(xmldoc.NameTable.Add("def"));
-            
+            // The prefix is added to the document's own NameTable.
             var nsmgr = new System.Xml.XmlNamespaceManager(xmldoc.NameTable);
-            nsmgr.AddNamespace(pilha.Peek(), "http://www.abrasf.org.br/ABRASF/arquivos/nfse.xsd");
+            nsmgr.AddNamespace(xmldoc.NameTable.Add("def"), "http://www.abrasf.org.br/ABRASF/arquivos/nfse.xsd");
             nsmgr.AddNamespace("ds", "http://www.w3.org/2000/09/xmldsig#");
             
             // The reference is the Id value itself: Id="L1" gives the URI "#L1", which names that
             // element for any verifier.
-            var idTag = (xmldoc.DocumentElement.Attributes.GetNamedItem("Id") as System.Xml.XmlAttribute).Value;
+            var idTag = xmldoc.DocumentElement.Attributes.GetNamedItem("Id").Value;
             var signedXml = new System.Security.Cryptography.Xml.SignedXml(xmldoc);
             // The certificate must come with its private key, or there is nothing to sign with.
             signedXml.SigningKey = certificado.PrivateKey;
