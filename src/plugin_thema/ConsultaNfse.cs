@@ -18,7 +18,7 @@ namespace plugin_thema
 		
 		public void limpaDados()
 		{
-			_certificado = null;;
+			_certificado = null;
 			
 			_obterNFSeEnvio = new ConsultarNfseEnvio();
 			_obterNfseReposta = new CompNfse();
